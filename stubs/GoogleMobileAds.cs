@@ -1,0 +1,137 @@
+// Stand-in for the Google Mobile Ads plug-in: an ad service, not rebuilt. No ad is fetched or drawn.
+// Each request is answered on the next frame (Host.Post): banners, the interstitial and the rewarded
+// video load; a video that is shown is watched to its end, which gives the reward and closes it.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public enum GADBannerSize { BANNER, SMART_BANNER }
+public enum GoogleGender { Unknown, MALE, FEMALE }
+public enum GADInAppResolution { RESOLUTION_SUCCESS, RESOLUTION_FAILURE, RESOLUTION_INVALID_PRODUCT, RESOLUTION_CANCELED, BACK }
+
+public class GoogleMobileAdBanner
+{
+	public event Action<GoogleMobileAdBanner> OnLoadedAction = delegate { };
+	public event Action<GoogleMobileAdBanner> OnFailedLoadingAction = delegate { };
+	public readonly TextAnchor anchor;
+	public readonly GADBannerSize size;
+	public int width, height, x, y;
+	public bool IsLoaded { get; private set; }
+	public bool IsOnScreen { get; private set; }
+
+	internal GoogleMobileAdBanner(TextAnchor anchor, GADBannerSize size)
+	{
+		this.anchor = anchor;
+		this.size = size;
+		Host.Post(() =>
+		{
+			width = size == GADBannerSize.SMART_BANNER ? Screen.width : 320;
+			height = 50;
+			IsLoaded = true;
+			OnLoadedAction(this);
+		});
+	}
+
+	public void SetBannerPosition(int x, int y) { this.x = x; this.y = y; }
+	public void Show() { if (IsLoaded) IsOnScreen = true; }
+	public void Hide() { IsOnScreen = false; }
+}
+
+public static class GoogleMobileAd
+{
+	public static event Action OnInterstitialLoaded = delegate { };
+	public static event Action OnInterstitialOpened = delegate { };
+	public static event Action OnInterstitialClosed = delegate { };
+	public static event Action<int> OnInterstitialFailedLoading = delegate { };
+	public static event Action<int> OnRewardedVideoAdFailedToLoad = delegate { };
+	public static event Action OnRewardedVideoLoaded = delegate { };
+	public static event Action OnRewardedVideoAdClosed = delegate { };
+	public static event Action<string> OnAdInAppRequest = delegate { };
+	public static event Action<string, int> OnRewarded = delegate { };
+
+	public static bool IsInited { get; private set; }
+	public static GoogleGender gender { get; private set; }
+	public static bool childDirected { get; private set; }
+	public static readonly List<string> keywords = new List<string>();
+	public static readonly List<GoogleMobileAdBanner> banners = new List<GoogleMobileAdBanner>();
+	public static bool IsInterstitialReady { get; private set; }
+	public static bool IsInterstitialOnScreen { get; private set; }
+	public static bool IsRewardedVideoReady { get; private set; }
+	public static int rewardedVideosWatched { get; private set; }
+	public static GADInAppResolution lastInAppResolution { get; private set; }
+
+	static GoogleMobileAd() { Host.OnReset += Clear; }
+	static void Clear()
+	{
+		OnInterstitialLoaded = OnInterstitialOpened = OnInterstitialClosed = OnRewardedVideoLoaded = OnRewardedVideoAdClosed = delegate { };
+		OnInterstitialFailedLoading = OnRewardedVideoAdFailedToLoad = delegate { };
+		OnAdInAppRequest = delegate { };
+		OnRewarded = delegate { };
+		IsInited = childDirected = IsInterstitialReady = IsInterstitialOnScreen = IsRewardedVideoReady = false;
+		gender = GoogleGender.Unknown;
+		rewardedVideosWatched = 0;
+		keywords.Clear();
+		banners.Clear();
+	}
+
+	public static void Init() { IsInited = true; }
+	public static void SetGender(GoogleGender value) { gender = value; }
+	public static void AddKeyword(string keyword) { keywords.Add(keyword); }
+	public static void TagForChildDirectedTreatment(bool value) { childDirected = value; }
+
+	public static GoogleMobileAdBanner CreateAdBanner(TextAnchor anchor, GADBannerSize size)
+	{
+		var banner = new GoogleMobileAdBanner(anchor, size);
+		banners.Add(banner);
+		return banner;
+	}
+
+	public static void LoadInterstitialAd()
+	{
+		Host.Post(() =>
+		{
+			IsInterstitialReady = true;
+			OnInterstitialLoaded();
+		});
+	}
+
+	/// <summary>Opens on the next frame and is closed by the player the frame after.</summary>
+	public static void ShowInterstitialAd()
+	{
+		if (!IsInterstitialReady) return;
+		IsInterstitialReady = false;
+		Host.Post(() =>
+		{
+			IsInterstitialOnScreen = true;
+			OnInterstitialOpened();
+			Host.Post(() =>
+			{
+				IsInterstitialOnScreen = false;
+				OnInterstitialClosed();
+			});
+		});
+	}
+
+	public static void LoadRewardedVideo()
+	{
+		Host.Post(() =>
+		{
+			IsRewardedVideoReady = true;
+			OnRewardedVideoLoaded();
+		});
+	}
+
+	public static void ShowRewardedVideo()
+	{
+		if (!IsRewardedVideoReady) return;
+		IsRewardedVideoReady = false;
+		Host.Post(() =>
+		{
+			rewardedVideosWatched++;
+			OnRewarded("revive", 1);
+			OnRewardedVideoAdClosed();
+		});
+	}
+
+	public static void RecordInAppResolution(GADInAppResolution resolution) { lastInAppResolution = resolution; }
+}
