@@ -5,9 +5,9 @@ using System.IO;
 public class CSVReader : MonoBehaviour {
 
     /// <summary>
-    /// A plain comma split, so quoted fields that contain commas are broken apart.
+    /// Splits on commas outside quotes, so a quoted field keeps its commas.
     /// </summary>
-    static string SPLIT_RE = @",";
+    static string SPLIT_RE = @",(?=(?:[^""]*""[^""]*"")*(?![^""]*""))";
     static string LINE_SPLIT_RE = @"\r\n|\n\r|\n|\r";
     static char[] TRIM_CHARS = { '\"' };
 

@@ -258,9 +258,9 @@ public class FN : MonoBehaviour
 
         if (child == true)
         {
-            // Each child goes back into the pool and is unparented, so it leaves this transform's
-            // child list while the loop is still counting through it.
-            for (int i = 0; i < gameobject.transform.childCount; ++i)
+            // Each child goes back into the pool and is unparented, leaving this transform's child
+            // list, so the loop counts down.
+            for (int i = gameobject.transform.childCount - 1; i >= 0; --i)
             {
                 Transform childtrans = gameobject.transform.GetChild(i);
                 DestroyObject(childtrans.gameObject);
