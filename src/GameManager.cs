@@ -428,9 +428,11 @@ public class GameManager : MonoBehaviour
 
 		FindUnit();
 
+		// Every 2 seconds the summon table is rebuilt, so events on the run's progress take effect.
 		if(m_CheckSummonListTime < Time.time)
 		{
 			m_CheckSummonListTime = Time.time + 2f;
+			BuildUnitList();
 		}
 
 		// At most once every 5 seconds, a snapshot is taken when the group's summed unit types
@@ -1375,8 +1377,21 @@ public class GameManager : MonoBehaviour
 		m_MonsterCon.Add(plobj, data);
 	}
 
+	/// <summary>
+	/// Plays at full volume while a monster targets the group; once none does, Update fades it out.
+	/// </summary>
 	void SetBeSurprisedSound(bool mode)
 	{
+		if(mode)
+		{
+			m_BeSurprisedSoundLessenTime = 0f;
+			m_BeSurprisedSound.volume = 1f;
+			if(m_BeSurprisedSound.isPlaying == false) m_BeSurprisedSound.Play();
+		}
+		else if(m_BeSurprisedSound.isPlaying && m_BeSurprisedSoundLessenTime == 0f && CheckIsTargetUser() == false)
+		{
+			m_BeSurprisedSoundLessenTime = Time.time;
+		}
 	}
 
 	public void SetTragetUser(bool _mode)
@@ -1984,9 +1999,8 @@ public class GameManager : MonoBehaviour
 			FN.DestroyObject(UnitObj);
 			m_MonsterCon.Remove(UnitObj);
 
-			// Inside the non-player branch myunit is always false, so kills are never counted
-			// here.
-			if(myunit)
+			// A kill counts when it plays its effect; a unit used up by a merge does not.
+			if(removesfx)
 			{
 				KillUnit ++;
 			}
@@ -2329,9 +2343,9 @@ public class GameManager : MonoBehaviour
 
 			if(pThit.m_UnitType == unittype)
 			{
-				// morgecnt is never raised here, so every unit of this type is gathered.
 				unitupgrade.Add(pThit.m_Trans);
 				pUpgradeUnit = pThit;
+				morgecnt++;
 
 				if(morgecnt >= m_UpgradeUnitCnt)
 				{

@@ -676,12 +676,11 @@ public class Player : MonoBehaviour
         {
             if (layer == FN.LAYER_UNIT_3)
             {
-                // Both branches add a quarter turn, so a layer-3 hit always turns the unit by
-                // PI/2.
+                // A coin flip turns the unit a quarter turn one way or the other.
                 if (Random.RandomRange(0, 100) < 50)
                     m_CurrAngle += Mathf.PI * 0.5f;
                 else
-                    m_CurrAngle += Mathf.PI * 0.5f;
+                    m_CurrAngle -= Mathf.PI * 0.5f;
 
                 if (m_CurrAngle > Mathf.PI)
                     m_CurrAngle -= FN.PI_2;
