@@ -1,6 +1,7 @@
 // Stand-in for the Google Mobile Ads plug-in: an ad service, not rebuilt. No ad is fetched or drawn.
 // Each request is answered on the next frame (Host.Post): banners, the interstitial and the rewarded
-// video load; a video that is shown is watched to its end, which gives the reward and closes it.
+// video load; a video that is shown is watched to its end, which gives the reward and closes it. A
+// full-screen ad covers the app as on the phone: the app is paused while it shows and resumed after.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -100,6 +101,7 @@ public static class GoogleMobileAd
 	{
 		if (!IsInterstitialReady) return;
 		IsInterstitialReady = false;
+		Host.ApplicationPause(true);
 		Host.Post(() =>
 		{
 			IsInterstitialOnScreen = true;
@@ -108,6 +110,7 @@ public static class GoogleMobileAd
 			{
 				IsInterstitialOnScreen = false;
 				OnInterstitialClosed();
+				Host.ApplicationPause(false);
 			});
 		});
 	}
@@ -125,11 +128,13 @@ public static class GoogleMobileAd
 	{
 		if (!IsRewardedVideoReady) return;
 		IsRewardedVideoReady = false;
+		Host.ApplicationPause(true);
 		Host.Post(() =>
 		{
 			rewardedVideosWatched++;
 			OnRewarded("revive", 1);
 			OnRewardedVideoAdClosed();
+			Host.ApplicationPause(false);
 		});
 	}
 
