@@ -400,7 +400,22 @@ public class Scene
 			m_Scene.IsPauseMode() ? "PAUSED" : gm.m_CapturUI.activeSelf ? "END SCREEN" + (m_VideoBtn.activeInHierarchy ? " (revive offered)" : "") : "playing",
 			SaveDataManager.m_UnitData.m_Gold, SaveDataManager.m_UnitData.m_BestScore, List(SaveDataManager.m_UnitData.m_Unit),
 			GPSManager.m_Account == string.Empty ? "-" : GPSManager.m_Account, board ?? "-", AndroidSocialGate.shareCount)
+			+ (gm.m_MobCon.Count > 0 ? "\n  nearest: " + Nearest() : "")
 			+ (m_NewUnitPanel.activeSelf ? "\n  new units: " + NewUnitText() : "");
+	}
+
+	/// <summary>What the screen would show closest to the group, as offsets from its centre.</summary>
+	string Nearest()
+	{
+		Vector3 c = GameManager.UnitCenter;
+		Func<Vector3, string> at = p => string.Format("({0:F1}, {1:F1})", p.x - c.x, p.y - c.y);
+		Player free = m_Game.m_MonsterCon.Where(kv => kv.Key.layer == FN.LAYER_UNIT_2).Select(kv => kv.Value).OrderBy(p => Vector3.Distance(p.GetPos(), c)).FirstOrDefault();
+		Player mob = m_Game.m_MonsterCon.Values.Where(p => p.m_Monster != 0).OrderBy(p => Vector3.Distance(p.GetPos(), c)).FirstOrDefault();
+		ItemData item = m_Game.m_ItemCon.Values.OrderBy(i => Vector3.Distance(i.GetPos(), c)).FirstOrDefault();
+		return string.Join(" | ", new[] {
+			free != null ? "free unit " + free.m_UnitType + " at " + at(free.GetPos()) : null,
+			item != null ? "item " + item.m_ItemData + " at " + at(item.GetPos()) : null,
+			mob != null ? "monster " + mob.m_Monster + " at " + at(mob.GetPos()) : null }.Where(t => t != null));
 	}
 
 	string NewUnitText() { return m_NewUnitPanel.GetComponent<UILabel>().text.Trim().Replace("\n", "; "); }
