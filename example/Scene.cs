@@ -400,7 +400,7 @@ public class Scene
 			m_Scene.IsPauseMode() ? "PAUSED" : gm.m_CapturUI.activeSelf ? "END SCREEN" + (m_VideoBtn.activeInHierarchy ? " (revive offered)" : "") : "playing",
 			SaveDataManager.m_UnitData.m_Gold, SaveDataManager.m_UnitData.m_BestScore, List(SaveDataManager.m_UnitData.m_Unit),
 			GPSManager.m_Account == string.Empty ? "-" : GPSManager.m_Account, board ?? "-", AndroidSocialGate.shareCount)
-			+ (gm.m_MobCon.Count > 0 ? "\n  nearest: " + Nearest() : "")
+			+ (Nearest() != string.Empty ? "\n  nearest: " + Nearest() : "")
 			+ (m_NewUnitPanel.activeSelf ? "\n  new units: " + NewUnitText() : "");
 	}
 
