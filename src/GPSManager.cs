@@ -159,6 +159,8 @@ public class GPSManager : MonoBehaviour
     {
         if (GooglePlayConnection.state != GPConnectionState.STATE_CONNECTED)
             return;
+
+        StartCoroutine(MakeScreenshotAndSaveGameData(SaveDataManager.GetDataString()));
     }
 
     //------------------------------
@@ -177,6 +179,8 @@ public class GPSManager : MonoBehaviour
 
         if (!strLoadData[0].Equals("Data"))
             return;
+
+        SaveDataManager.LoadGoogleData(strSaveData);
     }
     void ActionGameSaveLoaded(GP_SpanshotLoadResult result)
     {
@@ -390,6 +394,7 @@ public class GPSManager : MonoBehaviour
     void OnPendingGiftsDetected(List<GPGameRequest> gifts)
     {
         AndroidDialog dialog = AndroidDialog.Create("Pending Gifts Detected", "You got few gifts from your friends, do you whant to take a look?");
+        dialog.ActionComplete += OnPromtGiftDialogClose;
     }
 
     void OnPromtGiftDialogClose(AndroidDialogResult res)
@@ -437,6 +442,7 @@ public class GPSManager : MonoBehaviour
                               "Sign With Fitst one",
                               "Do Nothing"
                           );
+        dialog.ActionComplete += SighDialogComplete;
     }
 
     //---------------
