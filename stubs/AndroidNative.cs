@@ -352,13 +352,32 @@ public class GooglePlaySavedGamesManager : SA.Common.Pattern.Singleton<GooglePla
 				ActionGameSaveResult(new GP_SpanshotLoadResult(null, GP_GamesStatusCodes.STATUS_CLIENT_RECONNECT_REQUIRED, "not connected"));
 				return;
 			}
-			m_Snapshots[name] = snapshot;
-			ActionGameSaveResult(new GP_SpanshotLoadResult(snapshot, GP_GamesStatusCodes.STATUS_OK, "snapshot saved"));
+			GP_Snapshot remote;
+			if (!m_Conflicts.TryGetValue(name, out remote))
+			{
+				m_Snapshots[name] = snapshot;
+				ActionGameSaveResult(new GP_SpanshotLoadResult(snapshot, GP_GamesStatusCodes.STATUS_OK, "snapshot saved"));
+				return;
+			}
+			Conflict(name, snapshot, remote, chosen => ActionGameSaveResult(new GP_SpanshotLoadResult(chosen, GP_GamesStatusCodes.STATUS_OK, "snapshot saved")));
 		});
 	}
 
+	// Both versions go to ActionConflict; the one given to Resolve is kept.
+	void Conflict(string name, GP_Snapshot mine, GP_Snapshot remote, Action<GP_Snapshot> done)
+	{
+		m_Conflicts.Remove(name);
+		var conflict = new GP_SnapshotConflict { Snapshot = mine, ConflictingSnapshot = remote };
+		conflict.m_Resolve = chosen =>
+		{
+			m_Snapshots[name] = chosen;
+			done(chosen);
+		};
+		ActionConflict(conflict);
+	}
+
 	/// <summary>Opens the snapshot; when another device saved it meanwhile, the conflict is raised
-	/// first and the version chosen in Resolve is kept and loaded.</summary>
+	/// first and the version chosen in Resolve is kept and loaded (saving meets it the same way).</summary>
 	public void LoadSpanshotByName(string name)
 	{
 		Host.Post(() =>
@@ -370,22 +389,14 @@ public class GooglePlaySavedGamesManager : SA.Common.Pattern.Singleton<GooglePla
 				return;
 			}
 			bool other = m_Conflicts.TryGetValue(name, out remote);
-			m_Conflicts.Remove(name);
 			if (!m_Snapshots.TryGetValue(name, out local) && other)
 			{
+				m_Conflicts.Remove(name);
 				m_Snapshots[name] = local = remote;
 				other = false;
 			}
 			if (other)
-			{
-				var conflict = new GP_SnapshotConflict { Snapshot = local, ConflictingSnapshot = remote };
-				conflict.m_Resolve = chosen =>
-				{
-					m_Snapshots[name] = chosen;
-					ActionGameSaveLoaded(new GP_SpanshotLoadResult(chosen, GP_GamesStatusCodes.STATUS_OK, "snapshot loaded"));
-				};
-				ActionConflict(conflict);
-			}
+				Conflict(name, local, remote, chosen => ActionGameSaveLoaded(new GP_SpanshotLoadResult(chosen, GP_GamesStatusCodes.STATUS_OK, "snapshot loaded")));
 			else if (local != null)
 				ActionGameSaveLoaded(new GP_SpanshotLoadResult(local, GP_GamesStatusCodes.STATUS_OK, "snapshot loaded"));
 			else
