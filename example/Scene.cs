@@ -392,9 +392,11 @@ public class Scene
 		int free = gm.m_MonsterCon.Count(kv => kv.Key.layer == FN.LAYER_UNIT_2);
 		var mobs = gm.m_MonsterCon.Values.Where(p => p.m_Monster != 0).GroupBy(p => p.m_Monster).OrderBy(g => g.Key).Select(g => g.Key + ":" + g.Count());
 		string board = GooglePlayConnection.state == GPConnectionState.STATE_CONNECTED ? GooglePlayManager.Instance.shownLeaderBoard : null;
+		GPLeaderBoard loaded = board != null ? GooglePlayManager.Instance.GetLeaderBoard(board) : null;
+		if (loaded != null) board += " " + List(loaded.GetScoresList(GPBoardTimeSpan.ALL_TIME, GPCollectionType.SOCIAL).Select(r => (int)r.LongScore));
 		return string.Format(
 			"mode {0} | {1} | score {2} | items {3} | group {4} | field: free {5}, monsters {{{6}}}, items {7} | time x{8} | {9}\n" +
-			"  gold {10} | best {11} | owned {12} | account {13} | leaderboard {14} | shares {15}",
+			"  gold {10} | best {11} | owned {12} | account {13} | leaderboard shown {14} | shares {15}",
 			GameManager.m_GameMode, GameManager.m_GameStart ? "running" : "stopped", gm.m_GamePoint, gm.m_GameItem, List(group),
 			free, string.Join(" ", mobs), gm.m_ItemCon.Count, Time.timeScale,
 			m_Scene.IsPauseMode() ? "PAUSED" : gm.m_CapturUI.activeSelf ? "END SCREEN" + (m_VideoBtn.activeInHierarchy ? " (revive offered)" : "") : "playing",
