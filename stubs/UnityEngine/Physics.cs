@@ -88,15 +88,20 @@ namespace UnityEngine
 		internal static void Simulate()
 		{
 			List<Collider2D> list = Active();
+			var center = new Vector2[list.Count];
+			var half = new Vector2[list.Count];
+			for (int i = 0; i < list.Count; i++)
+			{
+				center[i] = list[i].Center;
+				half[i] = list[i].Half;
+			}
 			var now = new HashSet<long>();
 			var began = new List<KeyValuePair<Collider2D, Collider2D>>();
 			for (int i = 0; i < list.Count; i++)
 			{
-				Vector2 ca = list[i].Center, ha = list[i].Half;
 				for (int j = i + 1; j < list.Count; j++)
 				{
-					Vector2 cb = list[j].Center, hb = list[j].Half;
-					if (Mathf.Abs(ca.x - cb.x) >= ha.x + hb.x || Mathf.Abs(ca.y - cb.y) >= ha.y + hb.y) continue;
+					if (Mathf.Abs(center[i].x - center[j].x) >= half[i].x + half[j].x || Mathf.Abs(center[i].y - center[j].y) >= half[i].y + half[j].y) continue;
 					long key = Key(list[i], list[j]);
 					now.Add(key);
 					if (!s_Touching.Contains(key)) began.Add(new KeyValuePair<Collider2D, Collider2D>(list[i], list[j]));
