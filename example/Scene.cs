@@ -394,6 +394,7 @@ public class Scene
 		string board = GooglePlayConnection.state == GPConnectionState.STATE_CONNECTED ? GooglePlayManager.Instance.shownLeaderBoard : null;
 		GPLeaderBoard loaded = board != null ? GooglePlayManager.Instance.GetLeaderBoard(board) : null;
 		if (loaded != null) board += " " + List(loaded.GetScoresList(GPBoardTimeSpan.ALL_TIME, GPCollectionType.SOCIAL).Select(r => (int)r.LongScore));
+		string nearest = Nearest();
 		return string.Format(
 			"mode {0} | {1} | score {2} | items {3} | group {4} | field: free {5}, monsters {{{6}}}, items {7} | time x{8} | {9}\n" +
 			"  gold {10} | best {11} | owned {12} | account {13} | leaderboard shown {14} | shares {15}",
@@ -402,7 +403,7 @@ public class Scene
 			m_Scene.IsPauseMode() ? "PAUSED" : gm.m_CapturUI.activeSelf ? "END SCREEN" + (m_VideoBtn.activeInHierarchy ? " (revive offered)" : "") : "playing",
 			SaveDataManager.m_UnitData.m_Gold, SaveDataManager.m_UnitData.m_BestScore, List(SaveDataManager.m_UnitData.m_Unit),
 			GPSManager.m_Account == string.Empty ? "-" : GPSManager.m_Account, board ?? "-", AndroidSocialGate.shareCount)
-			+ (Nearest() != string.Empty ? "\n  nearest: " + Nearest() : "")
+			+ (nearest != string.Empty ? "\n  nearest: " + nearest : "")
 			+ (m_NewUnitPanel.activeSelf ? "\n  new units: " + NewUnitText() : "");
 	}
 
