@@ -213,7 +213,7 @@ public class FN : MonoBehaviour
             {
                 // Always takes index 0 and removes it, so entries whose Transform was destroyed by
                 // Unity are dropped one by one until a live one is found.
-                for (int i = 0; i < ObjList.Count; ++i)
+                while (ObjList.Count > 0)
                 {
                     GameObjectList tar = ObjList[0];
                     tar.Active.IsActive = true;

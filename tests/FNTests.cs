@@ -28,6 +28,14 @@ public class FNTests : GameTest
 		Assert.Same(a, b);
 		Assert.Equal(new Vector3(5, 5, 0), b.transform.localPosition);
 
+		// Two pooled objects destroyed by Unity in front of a live one: the live one comes back.
+		GameObject[] queued = new GameObject[3];
+		for (int i = 0; i < 3; i++) queued[i] = FN.CreateGameObject(null, prefab, Vector3.zero, Vector3.zero);
+		foreach (GameObject go in queued) FN.DestroyObject(go);
+		Object.Destroy(queued[0]);
+		Object.Destroy(queued[1]);
+		Assert.Same(queued[2], FN.CreateGameObject(null, prefab, Vector3.zero, Vector3.zero));
+
 		// Three pooled children under a pooled parent: every one goes back to the pool.
 		GameObject parent = FN.CreateGameObject(null, Prefab("Parent"), Vector3.zero, Vector3.zero);
 		GameObject childPrefab = Prefab("Child");
