@@ -428,7 +428,7 @@ public class GameManager : MonoBehaviour
 
 		FindUnit();
 
-		// Every 2 seconds the summon table is rebuilt, so events on the run's progress take effect.
+		// Rebuilt every 2 s, the summon table decides only whether a unit spawns; the test label shows it.
 		if(m_CheckSummonListTime < Time.time)
 		{
 			m_CheckSummonListTime = Time.time + 2f;
