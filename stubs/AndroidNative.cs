@@ -1,6 +1,6 @@
 // Stand-in for the Android Native plug-in's Google Play games, saved games, dialogs and share: a
-// sign-in service, not rebuilt. Calls are answered on the next frame (Host.Post), as the plug-in's
-// Java side does. Connecting signs in with the device's first account; tokens, leaderboards and
+// sign-in service, not rebuilt. Play-games calls are answered on the next frame (Host.Post), as the
+// plug-in's Java side does, but ShowLeaderBoardById, which shows the board at once. Connecting signs in with the device's first account; tokens, leaderboards and
 // snapshots are kept in memory; scores are only those submitted. A few calls stand for the other
 // side (another device's save, a friend's gift): their comments say so.
 using System;
@@ -28,12 +28,12 @@ namespace SA.Common.Pattern
 	}
 }
 
-public enum GPConnectionState { STATE_UNCONFIGURED, STATE_CONNECTED, STATE_DISCONNECTED, STATE_CONNECTING }
+public enum GPConnectionState { STATE_CONNECTED, STATE_DISCONNECTED, STATE_CONNECTING }
 public enum GP_ConnectionResultCode { SUCCESS = 0, SIGN_IN_REQUIRED = 4 }
-public enum GP_GamesStatusCodes { STATUS_OK = 0, STATUS_INTERNAL_ERROR = 1, STATUS_CLIENT_RECONNECT_REQUIRED = 2, STATUS_SNAPSHOT_NOT_FOUND = 4000 }
-public enum GPBoardTimeSpan { TODAY, WEEK, ALL_TIME }
+public enum GP_GamesStatusCodes { STATUS_OK = 0, STATUS_CLIENT_RECONNECT_REQUIRED = 2, STATUS_SNAPSHOT_NOT_FOUND = 4000 }
+public enum GPBoardTimeSpan { ALL_TIME }
 public enum GPCollectionType { GLOBAL, SOCIAL }
-public enum AndroidDialogResult { YES, NO, NEUTRAL, CLOSED }
+public enum AndroidDialogResult { YES, NO }
 
 public class GooglePlayResult
 {
@@ -51,8 +51,7 @@ public class GooglePlayConnectionResult
 
 public class GP_LeaderboardResult : GooglePlayResult
 {
-	public GPLeaderBoard Leaderboard;
-	public GP_LeaderboardResult(GPLeaderBoard board, GP_GamesStatusCodes code, string message) : base(code, message) { Leaderboard = board; }
+	public GP_LeaderboardResult(GP_GamesStatusCodes code, string message) : base(code, message) { }
 }
 
 public class GooglePlayGiftRequestResult
@@ -62,19 +61,14 @@ public class GooglePlayGiftRequestResult
 
 public class GPGameRequest
 {
-	public string id;
 	public string playload;
 }
 
-public class GPAchievement
-{
-	public string id;
-}
+public class GPAchievement { }
 
 public class GooglePlayerTemplate
 {
 	public string playerId;
-	public string name;
 	public Texture2D icon;
 	public Texture2D image;
 }
@@ -194,7 +188,7 @@ public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
 	{
 		currentAccount = account;
 		byte[] hash = System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(account));
-		player = new GooglePlayerTemplate { playerId = "g" + Convert.ToHexString(hash, 0, 8), name = account.Split('@')[0] };
+		player = new GooglePlayerTemplate { playerId = "g" + Convert.ToHexString(hash, 0, 8) };
 	}
 
 	static bool Connected { get { return GooglePlayConnection.state == GPConnectionState.STATE_CONNECTED; } }
@@ -234,11 +228,11 @@ public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
 		{
 			if (!Connected)
 			{
-				ActionScoreSubmited(new GP_LeaderboardResult(board, GP_GamesStatusCodes.STATUS_CLIENT_RECONNECT_REQUIRED, "not connected"));
+				ActionScoreSubmited(new GP_LeaderboardResult(GP_GamesStatusCodes.STATUS_CLIENT_RECONNECT_REQUIRED, "not connected"));
 				return;
 			}
 			board.Submit(player.playerId, score);
-			ActionScoreSubmited(new GP_LeaderboardResult(board, GP_GamesStatusCodes.STATUS_OK, "score submitted"));
+			ActionScoreSubmited(new GP_LeaderboardResult(GP_GamesStatusCodes.STATUS_OK, "score submitted"));
 		});
 	}
 
@@ -271,7 +265,7 @@ public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
 	{
 		Host.Post(() =>
 		{
-			m_PendingRequests.Add(new GPGameRequest { id = Guid.NewGuid().ToString("N"), playload = playload });
+			m_PendingRequests.Add(new GPGameRequest { playload = playload });
 			ActionPendingGameRequestsDetected(new List<GPGameRequest>(m_PendingRequests));
 		});
 	}
@@ -291,16 +285,13 @@ public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
 public class GP_SnapshotMeta
 {
 	public string Title;
-	public string Description;
 	public long LastModifiedTimestamp;
-	public long TotalPlayedTime;
 }
 
 public class GP_Snapshot
 {
 	public GP_SnapshotMeta meta = new GP_SnapshotMeta();
 	public string stringData;
-	public Texture2D image;
 }
 
 public class GP_SpanshotLoadResult : GooglePlayResult
@@ -340,10 +331,8 @@ public class GooglePlaySavedGamesManager : SA.Common.Pattern.Singleton<GooglePla
 
 	public void CreateNewSnapshot(string name, string description, Texture2D image, string data, long playedTime)
 	{
-		var snapshot = new GP_Snapshot { stringData = data, image = image };
+		var snapshot = new GP_Snapshot { stringData = data };
 		snapshot.meta.Title = name;
-		snapshot.meta.Description = description;
-		snapshot.meta.TotalPlayedTime = playedTime;
 		snapshot.meta.LastModifiedTimestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 		Host.Post(() =>
 		{
@@ -438,12 +427,12 @@ public class AndroidDialog
 	public static readonly List<AndroidDialog> shown = new List<AndroidDialog>();
 	static AndroidDialog() { Host.OnReset += shown.Clear; }
 	public event Action<AndroidDialogResult> ActionComplete = delegate { };
-	public string title, message, yes, no;
+	public string message;
 
 	public static AndroidDialog Create(string title, string message) { return Create(title, message, "Yes", "No"); }
 	public static AndroidDialog Create(string title, string message, string yes, string no)
 	{
-		var dialog = new AndroidDialog { title = title, message = message, yes = yes, no = no };
+		var dialog = new AndroidDialog { message = message };
 		shown.Add(dialog);
 		return dialog;
 	}

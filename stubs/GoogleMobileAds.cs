@@ -7,15 +7,14 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public enum GADBannerSize { BANNER, SMART_BANNER }
-public enum GoogleGender { Unknown, MALE, FEMALE }
-public enum GADInAppResolution { RESOLUTION_SUCCESS, RESOLUTION_FAILURE, RESOLUTION_INVALID_PRODUCT, RESOLUTION_CANCELED, BACK }
+public enum GoogleGender { MALE }
+public enum GADInAppResolution { BACK }
 
 public class GoogleMobileAdBanner
 {
 	public event Action<GoogleMobileAdBanner> OnLoadedAction = delegate { };
 	public event Action<GoogleMobileAdBanner> OnFailedLoadingAction = delegate { };
 	public readonly TextAnchor anchor;
-	public readonly GADBannerSize size;
 	public int width, height, x, y;
 	public bool IsLoaded { get; private set; }
 	public bool IsOnScreen { get; private set; }
@@ -23,7 +22,6 @@ public class GoogleMobileAdBanner
 	internal GoogleMobileAdBanner(TextAnchor anchor, GADBannerSize size)
 	{
 		this.anchor = anchor;
-		this.size = size;
 		Host.Post(() =>
 		{
 			width = size == GADBannerSize.SMART_BANNER ? Screen.width : 320;
@@ -51,15 +49,11 @@ public static class GoogleMobileAd
 	public static event Action<string, int> OnRewarded = delegate { };
 
 	public static bool IsInited { get; private set; }
-	public static GoogleGender gender { get; private set; }
-	public static bool childDirected { get; private set; }
-	public static readonly List<string> keywords = new List<string>();
 	public static readonly List<GoogleMobileAdBanner> banners = new List<GoogleMobileAdBanner>();
 	public static bool IsInterstitialReady { get; private set; }
 	public static bool IsInterstitialOnScreen { get; private set; }
 	public static bool IsRewardedVideoReady { get; private set; }
 	public static int rewardedVideosWatched { get; private set; }
-	public static GADInAppResolution lastInAppResolution { get; private set; }
 
 	static GoogleMobileAd() { Host.OnReset += Clear; }
 	static void Clear()
@@ -68,17 +62,16 @@ public static class GoogleMobileAd
 		OnInterstitialFailedLoading = OnRewardedVideoAdFailedToLoad = delegate { };
 		OnAdInAppRequest = delegate { };
 		OnRewarded = delegate { };
-		IsInited = childDirected = IsInterstitialReady = IsInterstitialOnScreen = IsRewardedVideoReady = false;
-		gender = GoogleGender.Unknown;
+		IsInited = IsInterstitialReady = IsInterstitialOnScreen = IsRewardedVideoReady = false;
 		rewardedVideosWatched = 0;
-		keywords.Clear();
 		banners.Clear();
 	}
 
 	public static void Init() { IsInited = true; }
-	public static void SetGender(GoogleGender value) { gender = value; }
-	public static void AddKeyword(string keyword) { keywords.Add(keyword); }
-	public static void TagForChildDirectedTreatment(bool value) { childDirected = value; }
+	// Targeting is the ad server's business: nothing here uses it.
+	public static void SetGender(GoogleGender value) { }
+	public static void AddKeyword(string keyword) { }
+	public static void TagForChildDirectedTreatment(bool value) { }
 
 	public static GoogleMobileAdBanner CreateAdBanner(TextAnchor anchor, GADBannerSize size)
 	{
@@ -138,5 +131,5 @@ public static class GoogleMobileAd
 		});
 	}
 
-	public static void RecordInAppResolution(GADInAppResolution resolution) { lastInAppResolution = resolution; }
+	public static void RecordInAppResolution(GADInAppResolution resolution) { }
 }

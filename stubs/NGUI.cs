@@ -17,10 +17,7 @@ public class UILabel : UIWidget
 	public string text = string.Empty;
 }
 
-public class UISprite : UIWidget
-{
-	public string spriteName;
-}
+public class UISprite : UIWidget { }
 
 public class UITexture : UIWidget
 {
@@ -37,7 +34,6 @@ public class UIRoot : MonoBehaviour { }
 public abstract class UITweener : MonoBehaviour
 {
 	public float duration = 1f;
-	public bool ignoreTimeScale = true;
 	public AnimationCurve animationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
 	public string callWhenFinished;
 	float m_Factor;
@@ -52,8 +48,8 @@ public abstract class UITweener : MonoBehaviour
 
 	void Update()
 	{
-		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-		m_Factor = duration > 0f ? Mathf.Clamp01(m_Factor + delta / duration) : 1f;
+		// Tweens run on unscaled time, as NGUI's do by default, so they move while the game is paused.
+		m_Factor = duration > 0f ? Mathf.Clamp01(m_Factor + Time.unscaledDeltaTime / duration) : 1f;
 		Sample(animationCurve.Evaluate(m_Factor));
 		if (m_Factor >= 1f) enabled = false;
 	}
@@ -114,7 +110,6 @@ public class UICamera : MonoBehaviour
 		{
 			GameObject pressed = m_Pressed;
 			m_Pressed = null;
-			if (m_Dragging) Notify(pressed, "OnDragEnd", null);
 			Notify(pressed, "OnPress", false);
 			if (!m_Dragging) Notify(pressed, "OnClick", null);
 		}
@@ -141,7 +136,6 @@ public static class NGUITools
 public static class Localization
 {
 	public static Dictionary<string, string[]> dictionary = new Dictionary<string, string[]>();
-	public static string[] knownLanguages;
 
 	public static bool LoadCSV(TextAsset asset, bool merge = false)
 	{
@@ -149,7 +143,6 @@ public static class Localization
 		List<List<string>> rows = Parse(asset.text);
 		if (rows.Count == 0 || rows[0].Count < 2 || rows[0][0] != "KEY") return false;
 		if (!merge) dictionary = new Dictionary<string, string[]>();
-		knownLanguages = rows[0].GetRange(1, rows[0].Count - 1).ToArray();
 		for (int i = 1; i < rows.Count; i++)
 		{
 			if (rows[i].Count < 2 || rows[i][0] == string.Empty) continue;

@@ -1,5 +1,6 @@
 // Stand-in for the Spine runtime (an animation renderer: not rebuilt). It draws nothing; it keeps the
-// animation each track plays, and the ones queued after it, by name.
+// animation each track plays, by name. No animation plays to its end here, so AddAnimation queues
+// nothing: it only starts a track that plays nothing yet.
 using System.Collections.Generic;
 
 namespace Spine
@@ -12,36 +13,28 @@ namespace Spine
 	public class TrackEntry
 	{
 		public Animation Animation;
-		public bool Loop;
-		public float Delay;
 	}
 
 	public class Skeleton
 	{
-		public bool flipX;
 		public bool flipY;
 	}
 
 	public class AnimationState
 	{
 		readonly Dictionary<int, TrackEntry> m_Current = new Dictionary<int, TrackEntry>();
-		readonly Dictionary<int, List<TrackEntry>> m_Queue = new Dictionary<int, List<TrackEntry>>();
 
 		public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
 		{
-			var entry = new TrackEntry { Animation = new Animation { Name = animationName }, Loop = loop };
+			var entry = new TrackEntry { Animation = new Animation { Name = animationName } };
 			m_Current[trackIndex] = entry;
-			m_Queue.Remove(trackIndex);
 			return entry;
 		}
 
 		public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay)
 		{
 			if (!m_Current.ContainsKey(trackIndex)) return SetAnimation(trackIndex, animationName, loop);
-			var entry = new TrackEntry { Animation = new Animation { Name = animationName }, Loop = loop, Delay = delay };
-			if (!m_Queue.ContainsKey(trackIndex)) m_Queue[trackIndex] = new List<TrackEntry>();
-			m_Queue[trackIndex].Add(entry);
-			return entry;
+			return new TrackEntry { Animation = new Animation { Name = animationName } };
 		}
 
 		public TrackEntry GetCurrent(int trackIndex)

@@ -37,7 +37,6 @@ namespace UnityEngine
 		public override int GetHashCode() { return m_InstanceID; }
 		public override string ToString() { return name; }
 
-		public static Object Instantiate(Object original) { return Clone(original, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			Object res = Clone(original, null);
@@ -45,7 +44,6 @@ namespace UnityEngine
 			if (t != null) { t.position = position; t.rotation = rotation; }
 			return res;
 		}
-		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null); }
 
 		public static void Destroy(Object obj)
 		{
@@ -151,7 +149,6 @@ namespace UnityEngine
 		public int layer;
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
 		internal GameObject(string name, bool active)
 		{
@@ -162,7 +159,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return m_Transform; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return m_ActiveSelf; } }
 		public bool activeInHierarchy
 		{
@@ -221,8 +217,6 @@ namespace UnityEngine
 			foreach (Transform child in m_Transform.m_Children) child.gameObject.Collect(list, includeInactive);
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool found = false;
@@ -250,7 +244,6 @@ namespace UnityEngine
 		public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
 		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
@@ -292,8 +285,6 @@ namespace UnityEngine
 			return Host.StartCoroutine(this, routine);
 		}
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_Stopped = true; }
-		public void StopAllCoroutines() { Host.StopCoroutines(this); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class YieldInstruction { }

@@ -11,19 +11,11 @@ namespace UnityEngine
 	{
 		internal static readonly List<Collider2D> s_All = new List<Collider2D>();
 		public bool isTrigger;
-		public Vector2 offset;
 
 		public Collider2D() { s_All.Add(this); }
 
 		internal virtual Vector2 HalfSize { get { return Vector2.zero; } }
-		internal Vector2 Center
-		{
-			get
-			{
-				Vector3 s = transform.lossyScale;
-				return (Vector2)transform.position + new Vector2(offset.x * s.x, offset.y * s.y);
-			}
-		}
+		internal Vector2 Center { get { return transform.position; } }
 		internal Vector2 Half
 		{
 			get
@@ -54,8 +46,6 @@ namespace UnityEngine
 	public struct RaycastHit2D
 	{
 		public Collider2D collider;
-		public Vector2 point;
-		public float distance;
 	}
 
 	public static class Physics2D
@@ -74,7 +64,7 @@ namespace UnityEngine
 				Vector3 p = ray.origin + ray.direction * t;
 				if (!c.Contains(p)) continue;
 				bestT = t;
-				best = new RaycastHit2D { collider = c, point = p, distance = t };
+				best = new RaycastHit2D { collider = c };
 			}
 			return best;
 		}

@@ -14,7 +14,6 @@ namespace UnityEngine
 		static float s_TimeScale = 1f;
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = value; } }
@@ -23,26 +22,23 @@ namespace UnityEngine
 		{
 			frameCount++;
 			unscaledDeltaTime = dt;
-			unscaledTime += dt;
 			deltaTime = dt * s_TimeScale;
 			time += deltaTime;
 		}
 		internal static void Restart()
 		{
 			s_TimeScale = 1f;
-			time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
+			time = deltaTime = unscaledDeltaTime = 0f;
 			frameCount = 0;
 		}
 	}
 
-	public enum KeyCode { None = 0, Escape = 27 }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum KeyCode { Escape = 27 }
 
 	public struct Touch
 	{
 		public int fingerId;
 		public Vector2 position;
-		public TouchPhase phase;
 	}
 
 	/// <summary>One finger, seen as both touch 0 and mouse button 0, and the keys held. The host sets
@@ -50,7 +46,7 @@ namespace UnityEngine
 	public static class Input
 	{
 		static bool s_Down, s_WasDown, s_NextDown;
-		static Vector2 s_Pos, s_LastPos, s_NextPos;
+		static Vector2 s_Pos, s_NextPos;
 		static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>(), s_NextKeys = new HashSet<KeyCode>();
 
 		public static Vector3 mousePosition { get { return s_Pos; } }
@@ -61,8 +57,7 @@ namespace UnityEngine
 		public static Touch GetTouch(int index)
 		{
 			if (index >= touchCount) throw new ArgumentOutOfRangeException("index");
-			TouchPhase phase = !s_Down ? TouchPhase.Ended : !s_WasDown ? TouchPhase.Began : s_Pos != s_LastPos ? TouchPhase.Moved : TouchPhase.Stationary;
-			return new Touch { fingerId = 0, position = s_Pos, phase = phase };
+			return new Touch { fingerId = 0, position = s_Pos };
 		}
 		public static bool GetKey(KeyCode key) { return s_Keys.Contains(key); }
 
@@ -73,7 +68,6 @@ namespace UnityEngine
 		{
 			s_WasDown = s_Down;
 			s_Down = s_NextDown;
-			s_LastPos = s_Pos;
 			s_Pos = s_NextPos;
 			s_Keys.Clear();
 			s_Keys.UnionWith(s_NextKeys);
@@ -81,7 +75,7 @@ namespace UnityEngine
 		internal static void Restart()
 		{
 			s_Down = s_WasDown = s_NextDown = false;
-			s_Pos = s_LastPos = s_NextPos = Vector2.zero;
+			s_Pos = s_NextPos = Vector2.zero;
 			s_Keys.Clear();
 			s_NextKeys.Clear();
 		}
@@ -100,8 +94,8 @@ namespace UnityEngine
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
 	}
 
-	public enum RuntimePlatform { LinuxPlayer = 13, WindowsEditor = 7, Android = 11 }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum RuntimePlatform { WindowsEditor = 7, Android = 11 }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
 	public static class Application
 	{
@@ -254,7 +248,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		static readonly List<Camera> s_All = new List<Camera>();
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public int cullingMask = -1;
 		public RenderTexture targetTexture;
@@ -399,5 +392,5 @@ namespace UnityEngine
 		}
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { UpperCenter, MiddleCenter }
 }
