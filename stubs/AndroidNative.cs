@@ -1,8 +1,9 @@
 // Stand-in for the Android Native plug-in's Google Play games, saved games, dialogs and share: a
 // sign-in service, not rebuilt. Play-games calls are answered on the next frame (Host.Post), as the
-// plug-in's Java side does, but ShowLeaderBoardById, which shows the board at once. Connecting signs in with the device's first account; tokens, leaderboards and
-// snapshots are kept in memory; scores are only those submitted. A few calls stand for the other
-// side (another device's save, a friend's gift): their comments say so.
+// plug-in's Java side does, but ShowLeaderBoardById, which shows the board at once. Connecting signs
+// in with the device's first account; tokens, leaderboards and snapshots are kept in memory; scores
+// are only those submitted. A few calls stand for the other side (another device's save, a friend's
+// gift): their comments say so.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
