@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 
 public class CSVReader : MonoBehaviour {
 
@@ -40,13 +41,14 @@ public class CSVReader : MonoBehaviour {
                 object finalvalue = value;
                 int n;
                 float f;
-                // Numeric cells are boxed as int when possible, then float, otherwise kept as
-                // string, so callers must cast to match.
-                if (int.TryParse(value, out n))
+                // Numeric cells are boxed as int when possible, then float (the tables write a
+                // period, whatever the device's language), otherwise kept as string, so callers
+                // must cast to match.
+                if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out n))
                 {
                     finalvalue = n;
                 }
-                else if (float.TryParse(value, out f))
+                else if (float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out f))
                 {
                     finalvalue = f;
                 }
@@ -91,11 +93,11 @@ public class CSVReader : MonoBehaviour {
                 object finalvalue = value;
                 int n;
                 float f;
-                if (int.TryParse(value, out n))
+                if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out n))
                 {
                     finalvalue = n;
                 }
-                else if (float.TryParse(value, out f))
+                else if (float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out f))
                 {
                     finalvalue = f;
                 }

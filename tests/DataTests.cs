@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -42,6 +43,12 @@ public class DataTests : GameTest
 		Assert.Equal(1.5f, units[1]["linkpoint"]);
 		Assert.Equal("Small, but brave", units[0]["msg"]);
 		Assert.Equal("Baby Dragon", units[0]["Des"]);
+
+		// A device whose language writes a decimal comma reads the tables' periods the same.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try { Assert.Equal(1.5f, CSVReader.ReadAsset("table/Unitdata")[1]["linkpoint"]); }
+		finally { CultureInfo.CurrentCulture = culture; }
 
 		string file = Path.Combine(m_Dir, "t.csv");
 		File.WriteAllText(file, "a,b,c\r\n1,\"x, y\",2.5\r\n,skipped,0\r\n3,two\\nlines\n");
