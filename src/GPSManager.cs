@@ -119,8 +119,8 @@ public class GPSManager : MonoBehaviour
     }
     public void LoadSavedGames(int nSlot)
     {
-        // The snapshot name is built from the slot, e.g. slot 2 loads "SaveData_2".
-        GooglePlaySavedGamesManager.Instance.LoadSpanshotByName("SaveData_" + nSlot);
+        // Saves are written under m_SaveDataName only, so every slot loads that snapshot.
+        GooglePlaySavedGamesManager.Instance.LoadSpanshotByName(m_SaveDataName);
     }
 
     //-------------------------------

@@ -139,6 +139,8 @@ public class ServiceTests : GameTest
 
 		gps.GoogleLoadData("Junk,1,1,1");
 		Assert.Equal(75, SaveDataManager.m_UnitData.m_Gold);
+		// Loading a slot brings the saved version back.
+		SaveDataManager.m_UnitData.AddGold(5);
 		gps.LoadSavedGames(1);
 		s.Frames(1);
 		Assert.Equal(75, SaveDataManager.m_UnitData.m_Gold);
