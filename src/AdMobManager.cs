@@ -71,7 +71,7 @@ public class AdMobManager : MonoBehaviour {
     public bool BannerHide()
     {
         _BannerShow = false;
-        if (banner1.IsLoaded == false) return false;
+        if (banner1 == null || banner1.IsLoaded == false) return false;
         banner1.Hide();
         return true;
     }
@@ -227,6 +227,21 @@ public class AdMobManager : MonoBehaviour {
         GoogleMobileAd.LoadInterstitialAd();
         LoadRewardedVideoAd();
 #endif
+    }
+
+    // The ad events are static: a destroyed manager lets go of them, so a scene loaded again
+    // does not answer each ad twice.
+    void OnDestroy()
+    {
+        GoogleMobileAd.OnInterstitialLoaded -= OnInterstisialsLoaded;
+        GoogleMobileAd.OnInterstitialOpened -= OnInterstisialsOpen;
+        GoogleMobileAd.OnInterstitialClosed -= OnInterstisialsClosed;
+        GoogleMobileAd.OnInterstitialFailedLoading -= OnInterstitialFailedLoadingListner;
+        GoogleMobileAd.OnRewardedVideoAdFailedToLoad -= OnRewardedVideoAdFailedToLoadListner;
+        GoogleMobileAd.OnRewardedVideoLoaded -= HandleOnRewardedVideoLoaded;
+        GoogleMobileAd.OnRewardedVideoAdClosed -= HandleOnRewardedVideoAdClosed;
+        GoogleMobileAd.OnAdInAppRequest -= OnInAppRequest;
+        GoogleMobileAd.OnRewarded -= OnRewardedListner;
     }
 
     void OnRewardedListner(string itemId, int count)
