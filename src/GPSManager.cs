@@ -45,6 +45,13 @@ public class GPSManager : MonoBehaviour
     //-------------------------------
     void Awake()
     {
+        // A scene loaded again brings a second copy; the one kept across scenes stays, so the
+        // static events below are not answered twice.
+        if (_Instance != null && _Instance != this)
+        {
+            Destroy(this);
+            return;
+        }
         _Instance = this;
         // Keeps this object, and the event subscriptions made below, alive across scene loads.
         DontDestroyOnLoad(_Instance);
@@ -232,7 +239,7 @@ public class GPSManager : MonoBehaviour
             Debug.Log("Games Saved: Failed");
         }
 
-        AndroidMessage.Create("Game Save Result", SA_StatusBar.text);
+        AndroidMessage.Create("Game Save Result", ((GooglePlayResult)result).Message);
     }
 
     IEnumerator MakeScreenshotAndSaveGameData(string strSaveData)
