@@ -3,6 +3,7 @@
 // into the finger, key and app events a phone would send.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Spine.Unity;
@@ -357,12 +358,12 @@ public class Scene
 		{
 			case "start": ok = Tap("StartBtn"); break;
 			case "drag":
-				ok = w.Length == 3 && float.TryParse(w[1], out a) && float.TryParse(w[2], out b);
+				ok = w.Length == 3 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out a) && float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out b);
 				if (ok) Drag(a, b);
 				break;
 			case "release": Release(); break;
 			case "wait":
-				ok = w.Length == 2 && float.TryParse(w[1], out a);
+				ok = w.Length == 2 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out a);
 				if (ok) Wait(a);
 				break;
 			case "tap": ok = w.Length == 2 && Tap(w[1]); break;

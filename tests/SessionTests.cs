@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -11,7 +13,11 @@ public class SessionTests : GameTest
 		Scene s = Start();
 		GameManager gm = s.m_Game;
 		s.Tap("StartBtn");
-		s.Wait(1.4f);
+		// A typed command reads a period as the decimal point whatever the machine's language.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try { s.Command("wait 1.4", TextWriter.Null); }
+		finally { CultureInfo.CurrentCulture = culture; }
 		Assert.Equal(1f, Time.timeScale);
 		s.Wait(0.2f);
 		Assert.Equal(0.2f, Time.timeScale);
