@@ -746,6 +746,13 @@ public class GameManager : MonoBehaviour
 	/// </summary>
 	public void InitGame(bool revive = false)
 	{
+		// A merge still gathering belongs to the run being reset.
+		if(m_UpgradeEvent != null)
+		{
+			StopCoroutine(m_UpgradeEvent);
+			m_UpgradeEvent = null;
+		}
+
 		m_BeSurprisedSound.volume = 0f;
 		m_BeSurprisedSoundLessenTime = 0f;
 

@@ -142,6 +142,16 @@ public class RunTests : GameTest
 		Player merged = gm.m_MobCon.Values.Single(p => p.m_UnitType == 2);
 		Assert.True(Math.Abs(merged.GetPos().y - p0.y) < 0.5f, merged.GetPos().ToString());
 		Assert.False(far.gameObject.activeSelf);
+
+		// A reset while a merge still gathers ends that merge with the old run.
+		s.Wait(0.3f);
+		Field.Mine(gm, 1, p0 + new Vector3(-8f, 0f, 0f));
+		Field.Mine(gm, 1, p0 + new Vector3(8f, 0f, 0f));
+		Field.Free(gm, 1, merged.GetPos() + new Vector3(0f, 0.5f, 0f));
+		s.Frames(2);
+		s.Tap("ModeBtn1");
+		s.Wait(2.5f);
+		Assert.Equal(new[] { 1 }, Field.Group(gm));
 	}
 
 	[Fact]
