@@ -805,6 +805,11 @@ public class GameManager : MonoBehaviour
 
 			m_MobCon.Add(plobj, data);
 
+			// The start unit is the revive snapshot until Update takes one.
+			StReviveData first = new StReviveData();
+			first.type = data.m_UnitType;
+			m_ReviveData.Add(first);
+
 			SceneManager.Inst().ShowReviveStartBtn(true);
 
 			// Writes a save with only the false flag, so a stale paused run is not offered on the

@@ -117,6 +117,15 @@ public class SessionTests : GameTest
 		Assert.True(gm.m_CapturUI.activeSelf);
 		Assert.False(s.m_VideoBtn.activeInHierarchy);
 		Assert.False(s.Tap("VideoBtn"));
+
+		// A new run that ends before its first snapshot revives its start unit.
+		s.Tap("ReStartBtn");
+		s.Tap("StartBtn");
+		Field.Monster(gm, 3, GameManager.UnitCenter);
+		s.Wait(0.5f);
+		Assert.True(s.Command("revive", System.IO.TextWriter.Null));
+		Assert.Equal(new[] { 1 }, Field.Group(gm));
+		Assert.True(GameManager.m_GameStart);
 	}
 
 	[Fact]
