@@ -191,9 +191,9 @@ public class GPSManager : MonoBehaviour
     }
     void ActionGameSaveLoaded(GP_SpanshotLoadResult result)
     {
-        Debug.Log("ActionGameSaveLoaded: " + ((GooglePlayResult)result).Message);
+        Debug.Log("ActionGameSaveLoaded: " + result.Message);
 
-        if (((GooglePlayResult)result).IsSucceeded) {
+        if (result.IsSucceeded) {
             // Only a snapshot titled m_SaveDataName ("UserData") reaches GoogleLoadData. Other
             // titles are ignored.
             if (result.Snapshot.meta.Title.Equals(m_SaveDataName)) {
@@ -228,9 +228,9 @@ public class GPSManager : MonoBehaviour
         // Unsubscribes first so this handler runs once per save; MakeScreenshotAndSaveGameData
         // subscribes it again before each CreateNewSnapshot.
         GooglePlaySavedGamesManager.ActionGameSaveResult -= ActionGameSaveResult;
-        Debug.Log("ActionGameSaveResult: " + ((GooglePlayResult)result).Message);
+        Debug.Log("ActionGameSaveResult: " + result.Message);
 
-        if (((GooglePlayResult)result).IsSucceeded)
+        if (result.IsSucceeded)
         {
             GoogleLoadData(result.Snapshot.stringData);
         }
@@ -239,7 +239,7 @@ public class GPSManager : MonoBehaviour
             Debug.Log("Games Saved: Failed");
         }
 
-        AndroidMessage.Create("Game Save Result", ((GooglePlayResult)result).Message);
+        AndroidMessage.Create("Game Save Result", result.Message);
     }
 
     IEnumerator MakeScreenshotAndSaveGameData(string strSaveData)
@@ -322,8 +322,8 @@ public class GPSManager : MonoBehaviour
             // handles one load event.
             GooglePlayManager.ActionLeaderboardsLoaded += OnLeaderBoardsLoaded;
             // The same score goes to two leaderboards, one by name and one by ID.
-            GooglePlayManager.Instance.SubmitScore(LEADERBOARD_NAME, (long)score, string.Empty);
-            GooglePlayManager.Instance.SubmitScoreById(LEADERBOARD_ID, (long)score, string.Empty);
+            GooglePlayManager.Instance.SubmitScore(LEADERBOARD_NAME, score, string.Empty);
+            GooglePlayManager.Instance.SubmitScoreById(LEADERBOARD_ID, score, string.Empty);
         }
     }
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using System.IO;
 using System.Linq;
-using UnityEngine.UI;
 
 public class GameManager : MonoBehaviour
 {
@@ -55,7 +54,7 @@ public class GameManager : MonoBehaviour
 			m_KillUnit = value;
 			// Enemy speed grows with kills: 0 kills gives 2.5, and 10 kills gives 2.5 + 10 * 0.05
 			// = 3.0.
-			MONSTER_SPEED = 2.5f + (float)value * 0.05f;
+			MONSTER_SPEED = 2.5f + value * 0.05f;
 		}
 	}
 
@@ -127,7 +126,7 @@ public class GameManager : MonoBehaviour
 		// game view lives inside the NGUI hierarchy.
 		m_MainRenderTexture = new RenderTexture(Screen.width, Screen.height, 24);
 		m_MainCamera.targetTexture = m_MainRenderTexture;
-		m_MainScreenTexture.mainTexture = m_MainRenderTexture;;
+		m_MainScreenTexture.mainTexture = m_MainRenderTexture;
 
 		// A second screen-sized render target for the capture camera. Its pixels are copied into
 		// m_ScreenShotTexture for the end screen and for sharing.
@@ -265,7 +264,7 @@ public class GameManager : MonoBehaviour
 		{
 			GPSManager.OnShowLeaderBoard();
 		}
-		catch(Exception e)
+		catch(Exception)
 		{
 
 		}
@@ -1607,14 +1606,12 @@ public class GameManager : MonoBehaviour
 
 		for(int i=0;i<5;i++)
 		{
-			float rand_x = UnityEngine.Random.RandomRange(sx, ex) + 0f;
-			float rand_y = UnityEngine.Random.RandomRange(sy, ey) + 0f;
+			float rand_x = UnityEngine.Random.RandomRange(sx, ex);
+			float rand_y = UnityEngine.Random.RandomRange(sy, ey);
 
 			if(CheckIsCreateMonster(rand_x, rand_y, 3f))
 			{
-				GameObject pobj = null;
-
-				pobj = ResourcesManager.Load("Monster3");
+				GameObject pobj = ResourcesManager.Load("Monster3");
 
 				GameObject plobj = FN.CreateGameObject(null, pobj, new Vector3(rand_x, rand_y, 0f), Vector3.zero, false);
 				plobj.layer = FN.LAYER_UNIT_5; 
@@ -1779,8 +1776,7 @@ public class GameManager : MonoBehaviour
 			string itemdata = string.Format("Item{0}", UnityEngine.Random.RandomRange(1, 7));
 			pobj = ResourcesManager.Load(itemdata);
 
-			GameObject pItemobj = null;
-			pItemobj = FN.CreateGameObject(null, pobj, new Vector3(rand_x, rand_y, 0f), Vector3.zero, false);
+			GameObject pItemobj = FN.CreateGameObject(null, pobj, new Vector3(rand_x, rand_y, 0f), Vector3.zero, false);
 			if(pItemobj != null)
 			{
 				ItemData data = pItemobj.GetComponent<ItemData>();
@@ -1910,7 +1906,7 @@ public class GameManager : MonoBehaviour
             {
                 GPSManager.UpdateScore(m_GamePoint);
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -2119,7 +2115,7 @@ public class GameManager : MonoBehaviour
 		// its world position into the UI camera.
 		Player pthat = m_MonsterCon[UnitObj];
 
-		Vector3 tgpos = UnityEngine.Camera.main.WorldToViewportPoint(pthat.GetPos());
+		Vector3 tgpos = Camera.main.WorldToViewportPoint(pthat.GetPos());
 		tgpos = m_uiCamera.ViewportToWorldPoint (tgpos);
 
 		GameObject plItemobj = FN.CreateGameObject(m_TransPointRoot, m_TransPointItem, tgpos, Vector3.zero, false);
@@ -2152,7 +2148,7 @@ public class GameManager : MonoBehaviour
 
 				if(pobj != null)
 				{
-					GameObject plItemobj = FN.CreateGameObject(null, pobj, pItem.GetPos(), Vector3.zero, false);
+					FN.CreateGameObject(null, pobj, pItem.GetPos(), Vector3.zero, false);
 				}
 
 				m_GameItem += 1;
@@ -2187,7 +2183,6 @@ public class GameManager : MonoBehaviour
 			m_GamePointLabel.text = string.Format("{0}", m_GamePoint);
 
 			Player pthat = m_MonsterCon[UnitObj];
-			Player puUnit = m_MonsterCon[UnitObj];
 
 			GameObject plItemobj = FN.CreateGameObject(pthat.m_Trans, m_SfxUnitLink, Vector3.zero, Vector3.zero, false);
 			SfxUnitLink[] sfx = plItemobj.GetComponentsInChildren<SfxUnitLink>();
@@ -2402,7 +2397,7 @@ public class GameManager : MonoBehaviour
 		}
 
 		{	GameObject pobj = ResourcesManager.Load("Sound/soundUnitupgrade");
-			GameObject pThis = FN.CreateGameObject(null, pobj, centerpos, Vector3.zero, false);
+			FN.CreateGameObject(null, pobj, centerpos, Vector3.zero, false);
 		}
 
 		// A merge produces exactly one unit of the next type.
@@ -2883,8 +2878,7 @@ public class GameManager : MonoBehaviour
 				string itemdata = string.Format("Item{0}", _itemtype);
 				pSrc = ResourcesManager.Load(itemdata);
 
-				GameObject pItemobj = null;
-				pItemobj = FN.CreateGameObject(null, pSrc, new Vector3(tempVec.x, tempVec.y, 0f), Vector3.zero, false);
+				GameObject pItemobj = FN.CreateGameObject(null, pSrc, new Vector3(tempVec.x, tempVec.y, 0f), Vector3.zero, false);
 				if(pItemobj != null)
 				{
 					ItemData data = pItemobj.GetComponent<ItemData>();
@@ -2961,7 +2955,7 @@ public class GameManager : MonoBehaviour
 
 			return bSave;
 		}
-		catch (Exception e)
+		catch (Exception)
 		{
 			if(reader != null) reader.Close();
 			if(fileStream != null) fileStream.Close();

@@ -110,7 +110,7 @@ public class Player : MonoBehaviour
         {
             // Each renderer gets copied materials so tinting one unit never changes the shared
             // material of other units; the copies are kept in m_MatRender.
-            MeshRenderer[] sariveRender = base.gameObject.GetComponentsInChildren<MeshRenderer>();
+            MeshRenderer[] sariveRender = gameObject.GetComponentsInChildren<MeshRenderer>();
             for (int i = 0; i < sariveRender.Length; ++i)
             {
                 Material[] mat = new Material[sariveRender[i].materials.Length];
@@ -171,8 +171,7 @@ public class Player : MonoBehaviour
 
     public void Eating()
     {
-        Spine.TrackEntry action;
-        action = m_SpineAnimation.state.SetAnimation(0, "eating", false);
+        m_SpineAnimation.state.SetAnimation(0, "eating", false);
         m_SpineAnimation.state.AddAnimation(0, "Idle", true, 0f);
         m_TargetUnit = null;
     }
@@ -516,7 +515,7 @@ public class Player : MonoBehaviour
             else
             {
                 GameManager.Inst().PlayEating(coll.gameObject);
-                GameManager.Inst().RemoveUnit(base.gameObject, m_MyUnit, layer);
+                GameManager.Inst().RemoveUnit(gameObject, m_MyUnit, layer);
             }
 
         }
@@ -524,7 +523,7 @@ public class Player : MonoBehaviour
         {
             // A layer-3 unit reverses heading on a wall and holds it for 5 seconds so the wander
             // step does not turn it straight back.
-            if (base.gameObject.layer == FN.LAYER_UNIT_3)
+            if (gameObject.layer == FN.LAYER_UNIT_3)
             {
                 m_MoveDirection = -m_MoveDirection;
                 m_CurrAngle += Mathf.PI;
@@ -535,7 +534,7 @@ public class Player : MonoBehaviour
                     m_DistAngle -= FN.PI_2;
                 m_AIMobeEventTime = Time.time + 5;
             }
-            else if (base.gameObject.layer == FN.LAYER_UNIT_4)
+            else if (gameObject.layer == FN.LAYER_UNIT_4)
             {
                 //유닛과 유닛은 부딛치지 안는다!!
 
@@ -555,7 +554,7 @@ public class Player : MonoBehaviour
                     if (layer == FN.LAYER_UNIT_4)
                         GameManager.Inst().PlayEating(coll.gameObject);
 
-                    GameManager.Inst().RemoveUnit(base.gameObject, m_MyUnit, layer);
+                    GameManager.Inst().RemoveUnit(gameObject, m_MyUnit, layer);
                 }
             }
         }
@@ -575,7 +574,7 @@ public class Player : MonoBehaviour
     }
 
     public int m_Monster = 0;
-	public UnityEngine.GameObject m_FireSound;
+	public GameObject m_FireSound;
 
     /// <summary>
     /// Marks the unit dead always; the hit effect and sound play only when asked for and the unit
@@ -585,8 +584,7 @@ public class Player : MonoBehaviour
     {
         if (removesfx == true && GameManager.Inst().InCamView(m_Trans.localPosition))
         {
-            GameObject obj = null;
-            obj = ResourcesManager.Load("Hit");
+            GameObject obj = ResourcesManager.Load("Hit");
 
             GameObject efect = FN.CreateGameObject(null, obj, m_Trans.localPosition, Vector3.zero , false);
             SfxHitEvent sfx = efect.GetComponent<SfxHitEvent>();
@@ -670,7 +668,7 @@ public class Player : MonoBehaviour
         if (layer == FN.LAYER_UNIT_5)
         {
             GameManager.Inst().PlayEating(coll.gameObject);
-            GameManager.Inst().RemoveUnit(base.gameObject, m_MyUnit, layer);
+            GameManager.Inst().RemoveUnit(gameObject, m_MyUnit, layer);
         }
         else if (layer == FN.LAYER_UNIT_3 || layer == FN.LAYER_UNIT_4)//벽이면
         {
@@ -699,7 +697,7 @@ public class Player : MonoBehaviour
             }
             else
             {
-                GameManager.Inst().RemoveUnit(base.gameObject, m_MyUnit, layer);
+                GameManager.Inst().RemoveUnit(gameObject, m_MyUnit, layer);
             }
         }
 

@@ -11,7 +11,7 @@ public class SfxHitEvent : MonoBehaviour
     void Awake()
     {
         m_matList = new List<Material[]>();
-        ParticleSystemRenderer[] sariveRender = base.gameObject.GetComponentsInChildren<ParticleSystemRenderer>();
+        ParticleSystemRenderer[] sariveRender = gameObject.GetComponentsInChildren<ParticleSystemRenderer>();
         for (int i = 0; i < sariveRender.Length; ++i)
         {
             Material[] mat = new Material[sariveRender[i].materials.Length];

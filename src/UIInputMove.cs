@@ -49,7 +49,7 @@ public class UIInputMove : MonoBehaviour
 
 		// Scale maps screen pixels to a 720-wide layout; on a 1440-pixel screen it is 0.5 and the
 		// drag radius 75.
-		SCENE_SCALE = 720f / (float)Screen.width;
+		SCENE_SCALE = 720f / Screen.width;
         m_radius = 150 * SCENE_SCALE;
     }
 
