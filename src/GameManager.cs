@@ -488,7 +488,7 @@ public class GameManager : MonoBehaviour
 			else
 				ieventdir = 0;
 
-			float mregenole = 1f;
+			float _regeninterval = 1f;
 			int _bosscount = 0;
 			int _middlemob = 0;
 			int _smallmob = 0;
@@ -502,18 +502,18 @@ public class GameManager : MonoBehaviour
 			if (m_EventCheckPoint < m_EVENT_STEP_1)
 			{
 				_middlemob = 0;
-				mregenole = 2f;
+				_regeninterval = 2f;
 				_smallmob = 1;
 			}
 			else if (m_EventCheckPoint < m_EVENT_STEP_2)
 			{
-				mregenole = 2f;
+				_regeninterval = 2f;
 				_middlemob = 1;
 				_smallmob = 2;
 			}
 			else if (m_EventCheckPoint < m_EVENT_STEP_3)
 			{
-				mregenole = 1f;
+				_regeninterval = 1f;
 				_middlemob = 2;
 				_bosscount = 1;
 				_smallmob = 3;
@@ -612,7 +612,7 @@ public class GameManager : MonoBehaviour
 
 			// The spawn tick repeats every 2 seconds in the first two tiers and every second
 			// afterwards.
-			m_MonsterRegenTime = Time.time + mregenole;
+			m_MonsterRegenTime = Time.time + _regeninterval;
 		}
 
 		if (m_UnitRegenTime < Time.time)
@@ -677,7 +677,7 @@ public class GameManager : MonoBehaviour
 			int rx2 = m_MapMaxX + SCENE_VIEW_X;
 			int ry2 = m_MapMaxY + SCENE_VIEW_Y;
 
-			CreaetMonsterList(rx, ry, rx2, ry2);
+			CreateMonsterList(rx, ry, rx2, ry2);
 		}
 
 		if (m_MapMinX >= pos_x)
@@ -692,7 +692,7 @@ public class GameManager : MonoBehaviour
 			int rx2 = m_MapMinX;
 			int ry2 = m_MapMaxY + SCENE_VIEW_Y;
 
-			CreaetMonsterList(rx, ry, rx2, ry2);
+			CreateMonsterList(rx, ry, rx2, ry2);
 		}
 
 		if (m_MapMaxY <= pos_y)
@@ -707,7 +707,7 @@ public class GameManager : MonoBehaviour
 			int rx2 = m_MapMaxX + SCENE_VIEW_X;
 			int ry2 = m_MapMaxY + SCENE_VIEW_Y;
 
-			CreaetMonsterList(rx, ry, rx2, ry2);
+			CreateMonsterList(rx, ry, rx2, ry2);
 		}
 
 		if (m_MapMinY >= pos_y)
@@ -722,7 +722,7 @@ public class GameManager : MonoBehaviour
 			int rx2 = m_MapMaxX + SCENE_VIEW_X;
 			int ry2 = m_MapMinY;
 
-			CreaetMonsterList(rx, ry, rx2, ry2);
+			CreateMonsterList(rx, ry, rx2, ry2);
 		}
 	}
 
@@ -896,14 +896,14 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Walks a grid of STEP_X by STEPY_Y cells (6 by 9). Each cell gets a free unit with 50% odds,
+	/// Walks a grid of STEP_X by STEP_Y cells (6 by 9). Each cell gets a free unit with 50% odds,
 	/// then a separate roll in CreateMonster.
 	/// </summary>
-	void CreaetMonsterList(int sx, int sy, int ex, int ey)
+	void CreateMonsterList(int sx, int sy, int ex, int ey)
 	{
 		for ( int x = sx; x < ex; x += STEP_X)
 		{
-			for ( int y = sy; y < ey; y += STEPY_Y)
+			for ( int y = sy; y < ey; y += STEP_Y)
 			{
 				// Values 0..49 of 0..99 skip the cell, so half the cells get a unit.
 				if(UnityEngine.Random.RandomRange(0, 100) < 50)
@@ -917,7 +917,7 @@ public class GameManager : MonoBehaviour
 
 		for ( int x = sx; x < ex; x += STEP_X)
 		{
-			for ( int y = sy; y < ey; y += STEPY_Y)
+			for ( int y = sy; y < ey; y += STEP_Y)
 			{
 				CreateMonster(x, y, 1);
 			}
@@ -1165,10 +1165,10 @@ public class GameManager : MonoBehaviour
 		m_MapMaxX = pos_x + view_x;
 		m_MapMaxY = pos_y + view_y;
 
-		CreaetMonsterList(m_MapMinX, m_MapMaxY, m_MapMaxX, m_MapMaxY + SCENE_VIEW_Y);
-		CreaetMonsterList(m_MapMinX, m_MapMinY - SCENE_VIEW_Y, m_MapMaxX, m_MapMinY);
-		CreaetMonsterList(m_MapMaxX, m_MapMinY - SCENE_VIEW_Y, m_MapMaxX + SCENE_VIEW_X, m_MapMaxY + SCENE_VIEW_Y);
-		CreaetMonsterList(m_MapMinX - SCENE_VIEW_X, m_MapMinY - SCENE_VIEW_Y, m_MapMinX, m_MapMaxY + SCENE_VIEW_Y);
+		CreateMonsterList(m_MapMinX, m_MapMaxY, m_MapMaxX, m_MapMaxY + SCENE_VIEW_Y);
+		CreateMonsterList(m_MapMinX, m_MapMinY - SCENE_VIEW_Y, m_MapMaxX, m_MapMinY);
+		CreateMonsterList(m_MapMaxX, m_MapMinY - SCENE_VIEW_Y, m_MapMaxX + SCENE_VIEW_X, m_MapMaxY + SCENE_VIEW_Y);
+		CreateMonsterList(m_MapMinX - SCENE_VIEW_X, m_MapMinY - SCENE_VIEW_Y, m_MapMinX, m_MapMaxY + SCENE_VIEW_Y);
 
 		m_GameStart = true;
 		m_GameStartBtn.SetActive(false);
@@ -1321,7 +1321,7 @@ public class GameManager : MonoBehaviour
 		}
 	}
 
-	GameObject GetUnit(ref int tpye)
+	GameObject GetUnit(ref int type)
 	{
 		int returnType = -1;
 
@@ -1347,18 +1347,18 @@ public class GameManager : MonoBehaviour
 
 		// The summon table above only decides whether anything spawns; a null return skips the
 		// spawn. The type actually returned comes from the run's item count instead.
-		tpye = returnType = 1;
+		type = returnType = 1;
 		// Tier rises by one for every 20 items. For example, 45 items gives _ctype 2+1 = 3 and
 		// upper bound 5, so Random.Range (int, upper bound exclusive) yields type 3 or 4. The caps
 		// of 14 and 16 keep the result at 15 or below.
 		int _ctype = m_GameItem / 20;
-		int _mintype = _ctype;
+		int _maxtype = _ctype;
 		_ctype = 1 + _ctype;
 		if(_ctype > 14) _ctype = 14;
-		_mintype = _ctype + 2;
-		if(_mintype > 16) _mintype = 16;
+		_maxtype = _ctype + 2;
+		if(_maxtype > 16) _maxtype = 16;
 
-		tpye = returnType = UnityEngine.Random.Range(_ctype, _mintype);
+		type = returnType = UnityEngine.Random.Range(_ctype, _maxtype);
 
 		return ResourcesManager.Load(string.Format("Unit{0}", returnType));
 	}
@@ -1405,7 +1405,7 @@ public class GameManager : MonoBehaviour
 		}
 	}
 
-	public void SetTragetUser(bool _mode)
+	public void SetTargetUser(bool _mode)
 	{
 		// Escape and chase states apply only in mode 1.
 		if(m_GameMode != 1 ) return;
@@ -1489,7 +1489,7 @@ public class GameManager : MonoBehaviour
 		return true;
 	}
 
-	public Player FineUnit(Vector3 mypos, float size, float find)
+	public Player FindUnit(Vector3 mypos, float size, float find)
 	{
 		foreach (KeyValuePair<GameObject, Player> item in m_MonsterCon)
 		{
@@ -1538,7 +1538,7 @@ public class GameManager : MonoBehaviour
 		return true;
 	}
 
-	public Player FineMonster(Vector3 mypos, float size, float find)
+	public Player FindMonster(Vector3 mypos, float size, float find)
 	{
 		foreach (KeyValuePair<GameObject, Player> item in m_MonsterCon)
 		{
@@ -1701,37 +1701,37 @@ public class GameManager : MonoBehaviour
 	{
 		// Despite the name, this only places items. The spawn chance rises from 40 to 60 with the
 		// tier, while the share that becomes an item falls from 70 to 30.
-		int _creattePerChan = 40;
+		int _createpercent = 40;
 
 		if(m_EventCheckPoint < m_EVENT_STEP_1)
 		{
-			_creattePerChan = 40;
+			_createpercent = 40;
 		}
 		else if(m_EventCheckPoint < m_EVENT_STEP_2)
 		{
-			_creattePerChan = 45;
+			_createpercent = 45;
 		}
 		else if(m_EventCheckPoint < m_EVENT_STEP_3)
 		{
-			_creattePerChan = 50;
+			_createpercent = 50;
 		}
 		else if(m_EventCheckPoint < m_EVENT_STEP_4)
 		{
-			_creattePerChan = 55;
+			_createpercent = 55;
 		}
 		else
 		{
-			_creattePerChan = 60;
+			_createpercent = 60;
 		}
 
-		// Rolls of 0.._creattePerChan continue, so 40 means 41 of 100 outcomes.
-		if(UnityEngine.Random.RandomRange(0, 100) > _creattePerChan)
+		// Rolls of 0.._createpercent continue, so 40 means 41 of 100 outcomes.
+		if(UnityEngine.Random.RandomRange(0, 100) > _createpercent)
 		{
 			return;
 		}
 
 		float rand_x = px + UnityEngine.Random.RandomRange(-1f, STEP_X - 2);
-		float rand_y = py + UnityEngine.Random.RandomRange(-1f, STEPY_Y - 2);
+		float rand_y = py + UnityEngine.Random.RandomRange(-1f, STEP_Y - 2);
 
 		// Falls back to the cell corner when the jittered spot is blocked, and gives up if that is
 		// blocked too.
@@ -2701,7 +2701,7 @@ public class GameManager : MonoBehaviour
 	public void LoadPauseGame()
 	{
 		FileStream fileStream = null;
-		BinaryReader writer = null;
+		BinaryReader reader = null;
 
 		try
 		{
@@ -2728,31 +2728,31 @@ public class GameManager : MonoBehaviour
 				return;
 			}
 
-			writer = new BinaryReader(fileStream);
+			reader = new BinaryReader(fileStream);
 
-			bool bSave = writer.ReadBoolean();
+			bool bSave = reader.ReadBoolean();
 
 			if(bSave == false)
 			{
-				writer.Close();
+				reader.Close();
 				fileStream.Close();
 				return;
 			}
 
-			m_UnitLinkPoint = writer.ReadInt32();
-			m_EventCheckPoint = writer.ReadInt32();
-			m_GamePoint = writer.ReadInt32();
-			m_GameItem = writer.ReadInt32();
-			m_MoveSpeed = writer.ReadSingle();
+			m_UnitLinkPoint = reader.ReadInt32();
+			m_EventCheckPoint = reader.ReadInt32();
+			m_GamePoint = reader.ReadInt32();
+			m_GameItem = reader.ReadInt32();
+			m_MoveSpeed = reader.ReadSingle();
 
-			KillUnit = writer.ReadInt32();
-			m_ScreenCaptureMaxPoint = writer.ReadInt32();
+			KillUnit = reader.ReadInt32();
+			m_ScreenCaptureMaxPoint = reader.ReadInt32();
 
 			Vector3 tempVec;
-			tempVec.x = writer.ReadSingle();
-			tempVec.y = writer.ReadSingle();
+			tempVec.x = reader.ReadSingle();
+			tempVec.y = reader.ReadSingle();
 			// The fields are read back in the order SavePauseGame wrote them.
-			tempVec.z = writer.ReadSingle();
+			tempVec.z = reader.ReadSingle();
 
 			m_TransCam.localPosition = tempVec;
 
@@ -2775,7 +2775,7 @@ public class GameManager : MonoBehaviour
 			m_MonsterCon.Clear();
 			m_ItemCon.Clear();
 
-			int _count = writer.ReadInt32();
+			int _count = reader.ReadInt32();
 
 			tempVec = Vector3.zero;
 			int _maxunit = 0;
@@ -2783,10 +2783,10 @@ public class GameManager : MonoBehaviour
 
 			for(int i=0;i<_count;i++)
 			{
-				tempVec.x = writer.ReadSingle();
-				tempVec.y = writer.ReadSingle();
-				tempVec.z = writer.ReadSingle();
-				int _unit = writer.ReadInt32();
+				tempVec.x = reader.ReadSingle();
+				tempVec.y = reader.ReadSingle();
+				tempVec.z = reader.ReadSingle();
+				int _unit = reader.ReadInt32();
 
 				if(_unit > _maxunit)
 				{
@@ -2807,14 +2807,14 @@ public class GameManager : MonoBehaviour
 			// check does not fire right away.
 			m_ScreenCaptureBestUnit = m_ScreenBestUnit = _maxunit;
 
-			_count = writer.ReadInt32();
+			_count = reader.ReadInt32();
 			for(int i=0;i<_count;i++)
 			{
-				int _layer = writer.ReadInt32();
-				tempVec.x = writer.ReadSingle();
-				tempVec.y = writer.ReadSingle();
-				tempVec.z = writer.ReadSingle();
-				int _unit = writer.ReadInt32();
+				int _layer = reader.ReadInt32();
+				tempVec.x = reader.ReadSingle();
+				tempVec.y = reader.ReadSingle();
+				tempVec.z = reader.ReadSingle();
+				int _unit = reader.ReadInt32();
 
 				if(_layer == FN.LAYER_UNIT_2)
 				{
@@ -2867,13 +2867,13 @@ public class GameManager : MonoBehaviour
 				}
 			}
 
-			_count = writer.ReadInt32();
+			_count = reader.ReadInt32();
 			for(int i=0;i<_count;i++)
 			{
-				tempVec.x = writer.ReadSingle();
-				tempVec.y = writer.ReadSingle();
-				tempVec.z = writer.ReadSingle();
-				int _itemtype = writer.ReadInt32();
+				tempVec.x = reader.ReadSingle();
+				tempVec.y = reader.ReadSingle();
+				tempVec.z = reader.ReadSingle();
+				int _itemtype = reader.ReadInt32();
 
 				string itemdata = string.Format("Item{0}", _itemtype);
 				pSrc = ResourcesManager.Load(itemdata);
@@ -2897,13 +2897,13 @@ public class GameManager : MonoBehaviour
 			m_GamePointLabel.text = string.Format("{0}", m_GamePoint);
 			m_GameItemLabel.text = string.Format("{0}", m_GameItem);
 
-			writer.Close();
+			reader.Close();
 			fileStream.Close();
 		}
 		catch(Exception e)
 		{
 			Debug.Log(e.ToString());
-			if(writer != null) writer.Close();
+			if(reader != null) reader.Close();
 			if(fileStream != null) fileStream.Close();
 		}
 	}
@@ -2979,7 +2979,7 @@ public class GameManager : MonoBehaviour
 	private int SCENE_VIEW_X = 12;
 	private int SCENE_VIEW_Y = 18;
 	private int STEP_X = 6;
-	private int STEPY_Y = 9;
+	private int STEP_Y = 9;
 	private float RANDOM_MIN_X = -3f;
 	private float RANDOM_MAX_X = 3f;
 	private float RANDOM_MIN_Y = -6f;

@@ -21,7 +21,7 @@ public class Player : MonoBehaviour
     Player m_TargetMobUnit;
     public bool UnitTarbet = false;
     /// <summary>
-    /// Setting the same target again returns early, so GameManager.SetTragetUser and the animation
+    /// Setting the same target again returns early, so GameManager.SetTargetUser and the animation
     /// change fire only when the target actually changes.
     /// </summary>
     public Player m_TargetMob
@@ -33,7 +33,7 @@ public class Player : MonoBehaviour
 
             if (value != null)
             {
-                GameManager.Inst().SetTragetUser(true);
+                GameManager.Inst().SetTargetUser(true);
                 m_TargetMobUnit = value;
                 UnitTarbet = true;
             }
@@ -41,7 +41,7 @@ public class Player : MonoBehaviour
             {
                 UnitTarbet = false;
                 m_TargetMobUnit = value;
-                GameManager.Inst().SetTragetUser(false);
+                GameManager.Inst().SetTargetUser(false);
             }
 
             // Monster 3 plays "eating" while it has a target, others "eat"; clearing the target
@@ -80,7 +80,7 @@ public class Player : MonoBehaviour
     public int m_UnitType = 1;   //캐릭터 이변호 
     float m_CurrAngle = 0;
     float m_DistAngle = 0;
-    float m_AIMobeEventTime;
+    float m_AIMoveEventTime;
     private bool m_UserEscape = false;
     private bool m_UserChase = false;
     public bool m_MyUnit = true;
@@ -110,17 +110,17 @@ public class Player : MonoBehaviour
         {
             // Each renderer gets copied materials so tinting one unit never changes the shared
             // material of other units; the copies are kept in m_MatRender.
-            MeshRenderer[] sariveRender = gameObject.GetComponentsInChildren<MeshRenderer>();
-            for (int i = 0; i < sariveRender.Length; ++i)
+            MeshRenderer[] renderers = gameObject.GetComponentsInChildren<MeshRenderer>();
+            for (int i = 0; i < renderers.Length; ++i)
             {
-                Material[] mat = new Material[sariveRender[i].materials.Length];
-                for (int j = 0; j < sariveRender[i].materials.Length; ++j)
+                Material[] mat = new Material[renderers[i].materials.Length];
+                for (int j = 0; j < renderers[i].materials.Length; ++j)
                 {
-                    mat[j] = new Material(sariveRender[i].materials[j]);
+                    mat[j] = new Material(renderers[i].materials[j]);
                     mat[j].SetColor("_TintColor", Color.gray);
                     m_MatRender.Add(mat[j]);
                 }
-                sariveRender[i].materials = mat;
+                renderers[i].materials = mat;
             }
             m_Trail.startColor = m_BodyColor;
         }
@@ -181,7 +181,7 @@ public class Player : MonoBehaviour
     /// drawn upside down when moving left; it only touches the skeleton when the flip state
     /// changes.
     /// </summary>
-    void CehckFlip()
+    void CheckFlip()
     {
         bool newFlip = false;
         if (m_Trans.eulerAngles.z > 90)
@@ -241,7 +241,7 @@ public class Player : MonoBehaviour
 
         m_Trans.localPosition += (m_MoveDirection * Time.deltaTime * m_Speed);
         m_Trans.eulerAngles = new Vector3(0, 0, (m_CurrAngle / Mathf.PI) * 180);
-        CehckFlip();
+        CheckFlip();
 
         if (m_Monster == 3)
         {
@@ -250,11 +250,11 @@ public class Player : MonoBehaviour
                 m_TargetMob = GameManager.Inst().FindUnitTarget(GetPos(), m_Size, m_FindDist);
                 if (m_TargetMob == null)
                 {
-                    m_TargetMob = GameManager.Inst().FineUnit(GetPos(), m_Size, m_FindDist);
+                    m_TargetMob = GameManager.Inst().FindUnit(GetPos(), m_Size, m_FindDist);
                 }
                 if (m_TargetMob == null)
                 {
-                    m_TargetMob = GameManager.Inst().FineMonster(GetPos(), m_Size, m_FindDist);
+                    m_TargetMob = GameManager.Inst().FindMonster(GetPos(), m_Size, m_FindDist);
                 }
 
                 if (m_TargetMob != null)
@@ -353,7 +353,7 @@ public class Player : MonoBehaviour
 
         // The steps below pick a new wander heading only every 0.1 to 1.5 seconds, not every
         // frame.
-        if (m_AIMobeEventTime > Time.time)
+        if (m_AIMoveEventTime > Time.time)
             return;
 
         if (m_CurrAngle > FN.PI_2)
@@ -389,7 +389,7 @@ public class Player : MonoBehaviour
             SetDestAngle(angle);
         }
 
-        m_AIMobeEventTime = Time.time + Random.RandomRange(0.1f, 1.5f);
+        m_AIMoveEventTime = Time.time + Random.RandomRange(0.1f, 1.5f);
     }
 
 
@@ -442,13 +442,13 @@ public class Player : MonoBehaviour
             // statics rather than its own angle fields.
             m_Trans.eulerAngles = GameManager.m_MyUnitMoveView;
 			m_Trans.localPosition += (GameManager.m_MyUnitMoveDirection * Time.deltaTime * GameManager.m_MoveSpeed);
-            CehckFlip();
+            CheckFlip();
 
             if (GameManager.m_GameMode == 2 || GameManager.m_GameMode == 3)
             {
                 // In game modes 2 and 3 a nearby unit within 2 puts both units into "Runing" until
                 // it leaves range.
-                Player taget = GameManager.Inst().FineUnit(GetPos(), m_Size * 0.5f, 2.0f);
+                Player taget = GameManager.Inst().FindUnit(GetPos(), m_Size * 0.5f, 2.0f);
                 if (m_TargetUnit == null && taget != null)
                 {
                     m_TargetUnit = taget;
@@ -532,7 +532,7 @@ public class Player : MonoBehaviour
                     m_CurrAngle -= FN.PI_2;
                 if (m_DistAngle > Mathf.PI)
                     m_DistAngle -= FN.PI_2;
-                m_AIMobeEventTime = Time.time + 5;
+                m_AIMoveEventTime = Time.time + 5;
             }
             else if (gameObject.layer == FN.LAYER_UNIT_4)
             {
@@ -688,7 +688,7 @@ public class Player : MonoBehaviour
 
                 m_MoveDirection = FN.GetAngle360ToDiraion(m_CurrAngle);
                 // Holds the new heading for 2 seconds before wandering resumes.
-                m_AIMobeEventTime = Time.time + 2;
+                m_AIMoveEventTime = Time.time + 2;
             }
             else if (layer == FN.LAYER_UNIT_4)
             {

@@ -11,17 +11,17 @@ public class SfxHitEvent : MonoBehaviour
     void Awake()
     {
         m_matList = new List<Material[]>();
-        ParticleSystemRenderer[] sariveRender = gameObject.GetComponentsInChildren<ParticleSystemRenderer>();
-        for (int i = 0; i < sariveRender.Length; ++i)
+        ParticleSystemRenderer[] renderers = gameObject.GetComponentsInChildren<ParticleSystemRenderer>();
+        for (int i = 0; i < renderers.Length; ++i)
         {
-            Material[] mat = new Material[sariveRender[i].materials.Length];
-            for (int j = 0; j < sariveRender[i].materials.Length; ++j)
+            Material[] mat = new Material[renderers[i].materials.Length];
+            for (int j = 0; j < renderers[i].materials.Length; ++j)
             {
-                mat[j] = new Material(sariveRender[i].materials[j]);
+                mat[j] = new Material(renderers[i].materials[j]);
                 mat[j].SetColor("_TintColor", Color.gray);
             }
             m_matList.Add(mat);
-            sariveRender[i].materials = mat;
+            renderers[i].materials = mat;
         }
     }
 
