@@ -117,8 +117,8 @@ public class UIInputMove : MonoBehaviour
             for (int i = 0; i < Input.touchCount; i++)
             {
                 Vector3 touchPos = Input.GetTouch(i).position;
-                Ray ray_blood_target = UICamera.currentCamera.ScreenPointToRay(touchPos);
-                RaycastHit2D hit = Physics2D.GetRayIntersection(ray_blood_target, Mathf.Infinity);
+                Ray ray = UICamera.currentCamera.ScreenPointToRay(touchPos);
+                RaycastHit2D hit = Physics2D.GetRayIntersection(ray, Mathf.Infinity);
 
                 // Only a touch whose ray hits this object's collider is tracked.
                 if (hit.collider == m_BoxCollider)
